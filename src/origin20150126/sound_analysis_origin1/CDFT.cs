@@ -1,0 +1,208 @@
+using System;
+using System.Windows.Forms;
+
+namespace myDirectSoundCapture1
+{
+    static class Program
+    {
+        /// <summary>
+        /// アプリケーションのメイン エントリ ポイントです。
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new MainForm());
+        }
+    }
+
+    public class CFFT
+    {
+        private int number_of_sampling;
+        private int samples_per_second;
+        private double inv_Sampling_time;
+
+        private int[] work_area_bit_reversal2;
+        private int[] work_area_bit_reversal;
+        private double[] sin_cos_table;
+
+        private double[] w1;
+        private double[] w2;
+
+        unsafe public short[] get_windowed_IFFTed_windowed_FFTed_capture_data(int selected_windowFunc, short[] d)
+        {
+            double[] IFFTed_truncated;
+            double[] truncated;
+
+            double[] my_inverse_FFTed_truncated = new double[d.Length];
+
+
+            short[] ready_to_play_sound = new short[d.Length];
+
+            truncated = get_windowed_FFTed_capture_data(selected_windowFunc, d);
+
+            IFFTed_truncated = my_ICDFT(truncated);
+
+            System.Array.Copy(IFFTed_truncated, my_inverse_FFTed_truncated, my_inverse_FFTed_truncated.Length);
+
+
+            fixed (double* a = &my_inverse_FFTed_truncated[0])
+            {
+                fixed (short* aa = &ready_to_play_sound[0])
+                {
+                    myFFT.myFFT_Class.inv_WindowFunc(selected_windowFunc, ready_to_play_sound.Length, a, aa);
+                }
+            }
+
+            return ready_to_play_sound;
+        }
+
+        unsafe public short[] get_windowed_IFFTed_result(int selected_WindowFunc, int capture_data_length, double[] src5)//src5はget_windowed_FFTed_capture_dataのreturn
+        {
+            short[] result = new short[number_of_sampling];
+            double[] result3;
+
+     
+            result3 = my_ICDFT(src5);
+           
+            fixed (double* ppp = &result3[0])
+            {
+                fixed (short* qqq = &result[0])
+                {
+                    myFFT.myFFT_Class.inv_WindowFunc(selected_WindowFunc, result.Length, ppp, qqq);
+                }
+            }
+          
+            return result;
+        }
+
+        public double[] get_half_Power(double[] dummy)
+        {
+            double[] result = new double[number_of_sampling / 2];
+
+            for (int i = 0; i < number_of_sampling / 2; ++i)
+            {
+                result[i] = 10 * Math.Log10(inv_Sampling_time * (dummy[2 * i] * dummy[2 * i] + dummy[2 * i + 1] * dummy[2 * i + 1]));
+            }
+
+            return result;
+        }
+
+        public CFFT(int samples_per_sec, int samping_number)
+        {
+
+            number_of_sampling = samping_number;
+            samples_per_second = samples_per_sec;
+
+            work_area_bit_reversal2 = new int[2 + (int)Math.Sqrt((double)number_of_sampling)];
+            sin_cos_table = new double[number_of_sampling / 2];
+            inv_Sampling_time = (double)samples_per_second / samping_number;
+
+        }
+
+        unsafe public double[] my_CDFT(double[] dummy)
+        {
+            double[] dummy2 = new double[number_of_sampling * 2];
+
+            for (int i = 0; i < number_of_sampling; ++i)
+            {
+                dummy2[2 * i] = dummy[i];
+            }
+
+            fixed (double* pp = &dummy2[0])
+            {
+                fixed (int* qq = &work_area_bit_reversal2[0])
+                {
+                    qq[0] = 0;
+                    fixed (double* a = &sin_cos_table[0])
+                    {
+                        myFFT.myFFT_Class.cdft(number_of_sampling * 2, -1, pp, qq, a);
+                    }
+                }
+            }
+            return dummy2;
+        }
+
+        unsafe public double[] my_ICDFT(double[] dummy)
+        {//引数は偶数番目が実数部で奇数番目が虚数部
+            double[] return2;
+
+            fixed (double* pp = &dummy[0])
+            {
+                fixed (int* qq = &work_area_bit_reversal2[0])
+                {
+                    qq[0] = 0;//初期化はこれだけで十分
+                    fixed (double* a = &sin_cos_table[0])
+                    {
+                        myFFT.myFFT_Class.cdft(number_of_sampling * 2, 1, pp, qq, a);//1で逆変換
+                    }
+                }
+            }
+
+            return2 = new double[number_of_sampling];
+            for (int i = 0; i < number_of_sampling; ++i)
+            {
+                return2[i] = dummy[2 * i] * 1.0 / number_of_sampling;
+            }
+
+            return return2;
+        }
+
+        unsafe public double[] do_window(int select, short[] source)
+        {
+            double[] result = new double[number_of_sampling];
+            fixed (short* p_source_2 = &source[0])
+            {
+                fixed (double* p_destination_1 = &result[0])
+                {
+                    myFFT.myFFT_Class.WindowFunc(select, number_of_sampling, p_source_2, p_destination_1);
+                }
+            }
+            return result;
+        }
+
+        private void make_w1_w2(int win_frame_size)
+        {
+            w1 = new double[win_frame_size];
+            w2 = new double[win_frame_size];
+
+            for (int i = 0; i < win_frame_size; ++i)
+            {
+                w1[i] = (1.0 + Math.Cos(i * Math.PI / (win_frame_size - 1.0))) / 2.0;
+                w2[i] = (1.0 + Math.Cos(((-1.0) * (win_frame_size - 1.0) + i) * Math.PI / (win_frame_size - 1.0))) / 2.0;
+            }
+        }
+
+        public short[] get_newCaptureData_for_short_time_FFT(
+            short[] former, short[] current)
+        {
+            short[] result = new short[former.Length];
+
+            if (former.Length != current.Length)
+            {
+                return result;
+            }
+
+            System.Array.Copy(former, result.Length, result, 0, result.Length);
+            System.Array.Copy(current, 0, result, result.Length, result.Length);
+
+            return result;
+        }
+
+        public double[] get_windowed_FFTed_capture_data(
+            int sel, short[] s)
+        {
+            double[] truncated = this.do_window(sel, s);
+            double[] FFTed_truncated;
+            double[] for_FFT = new double[number_of_sampling];
+
+            System.Array.Copy(truncated, for_FFT, truncated.Length);
+
+            FFTed_truncated = my_CDFT(for_FFT);
+
+            return FFTed_truncated;
+
+        }
+    }
+}
