@@ -184,8 +184,8 @@ namespace myDirectSoundCapture1
                 return result;
             }
 
-            System.Array.Copy(former, result.Length, result, 0, result.Length);
-            System.Array.Copy(current, 0, result, result.Length, result.Length);
+            System.Array.Copy(former, result.Length / 2, result, 0, result.Length / 2);
+            System.Array.Copy(current, 0, result, result.Length / 2, result.Length / 2);
 
             return result;
         }
