@@ -10,6 +10,7 @@ namespace myDirectSoundCapture1
         private CFFT fft = new CFFT(44100, 1024);
         private CaptureBuffer capture_buffer;
         private short[] former = new short[1024];
+        private int read_offset;
         private double[] power = new double[512];
         private ComboBox window_select = new ComboBox();
         private Timer timer = new Timer();
@@ -33,7 +34,7 @@ namespace myDirectSoundCapture1
             format.AverageBytesPerSecond = 88200;
             CaptureBufferDescription description = new CaptureBufferDescription();
             description.Format = format;
-            description.BufferBytes = 2048;
+            description.BufferBytes = 65536;
             capture_buffer = new CaptureBuffer(description, new Capture());
             capture_buffer.Start(true);
 
@@ -44,9 +45,14 @@ namespace myDirectSoundCapture1
 
         private void timer_Tick(object sender, EventArgs e)
         {
-            short[] current = (short[])capture_buffer.Read(0, typeof(short), LockFlag.None, 1024);
-            power = fft.get_half_Power(fft.get_windowed_FFTed_capture_data(window_select.SelectedIndex, fft.get_newCaptureData_for_short_time_FFT(former, current)));
-            former = current;
+            capture_buffer.GetCurrentPosition(out int capture_position, out int read_position);
+            while ((read_position - read_offset + 65536) % 65536 >= 2048)
+            {
+                short[] current = (short[])capture_buffer.Read(read_offset, typeof(short), LockFlag.None, 1024);
+                power = fft.get_half_Power(fft.get_windowed_FFTed_capture_data(window_select.SelectedIndex, fft.get_newCaptureData_for_short_time_FFT(former, current)));
+                former = current;
+                read_offset = (read_offset + 2048) % 65536;
+            }
             Invalidate();
         }
 
