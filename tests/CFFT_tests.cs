@@ -1,5 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using myDirectSoundCapture1;
 using Xunit;
 
@@ -66,5 +69,18 @@ public class CFFT_tests
         short[] current = { 8, 9, 10, 11, 12, 13, 14, 15 };
         Assert.Equal(new short[] { 4, 5, 6, 7, 8, 9, 10, 11 }, fft.get_newCaptureData_for_short_time_FFT(former, current));
         Assert.Equal(new short[8], fft.get_newCaptureData_for_short_time_FFT(former, new short[4]));
+    }
+
+    [Fact]
+    public void main_window_captures_a_block_in_order()
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllBytes(file, Enumerable.Range(0, 30000).SelectMany(i => BitConverter.GetBytes((short)i)).ToArray());
+        Environment.SetEnvironmentVariable("CAPTURE_FILE", file);
+        MainForm form = new MainForm();
+        Thread.Sleep(100);
+        typeof(MainForm).GetMethod("timer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null });
+        short[] former = (short[])typeof(MainForm).GetField("former", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        Assert.Equal(Enumerable.Range(former[0] / 1024 * 1024, 1024).Select(i => (short)i), former);
     }
 }
