@@ -95,7 +95,7 @@ namespace myDirectSoundCapture1
             number_of_sampling = samping_number;
             samples_per_second = samples_per_sec;
 
-            work_area_bit_reversal2 = new int[2 + (int)Math.Sqrt((double)number_of_sampling)];
+            work_area_bit_reversal2 = new int[2 + (int)Math.Sqrt(number_of_sampling)];
             sin_cos_table = new double[number_of_sampling / 2];
             inv_Sampling_time = (double)samples_per_second / samping_number;
 
@@ -143,7 +143,7 @@ namespace myDirectSoundCapture1
             return2 = new double[number_of_sampling];
             for (int i = 0; i < number_of_sampling; ++i)
             {
-                return2[i] = dummy[2 * i] * 1.0 / number_of_sampling;
+                return2[i] = dummy[2 * i] / number_of_sampling;
             }
 
             return return2;
@@ -194,14 +194,8 @@ namespace myDirectSoundCapture1
             int sel, short[] s)
         {
             double[] truncated = this.do_window(sel, s);
-            double[] FFTed_truncated;
-            double[] for_FFT = new double[number_of_sampling];
 
-            System.Array.Copy(truncated, for_FFT, truncated.Length);
-
-            FFTed_truncated = my_CDFT(for_FFT);
-
-            return FFTed_truncated;
+            return my_CDFT(truncated);
 
         }
     }
