@@ -58,15 +58,15 @@ namespace myDirectSoundCapture1
             return ready_to_play_sound;
         }
 
-        unsafe public short[] get_windowed_IFFTed_result(int selected_WindowFunc, int capture_data_length, double[] src5)//src5はget_windowed_FFTed_capture_dataのreturn
+        unsafe public short[] get_windowed_IFFTed_result(int selected_WindowFunc, int capture_data_length, double[] spectrum)//spectrumはget_windowed_FFTed_capture_dataのreturn
         {
             short[] result = new short[number_of_sampling];
-            double[] result3;
+            double[] IFFTed;
 
      
-            result3 = my_ICDFT(src5);
+            IFFTed = my_ICDFT(spectrum);
            
-            fixed (double* ppp = &result3[0])
+            fixed (double* ppp = &IFFTed[0])
             {
                 fixed (short* qqq = &result[0])
                 {
@@ -77,13 +77,13 @@ namespace myDirectSoundCapture1
             return result;
         }
 
-        public double[] get_half_Power(double[] dummy)
+        public double[] get_half_Power(double[] spectrum)
         {
             double[] result = new double[number_of_sampling / 2];
 
             for (int i = 0; i < number_of_sampling / 2; ++i)
             {
-                result[i] = 10 * Math.Log10(inv_Sampling_time * (dummy[2 * i] * dummy[2 * i] + dummy[2 * i + 1] * dummy[2 * i + 1]));
+                result[i] = 10 * Math.Log10(inv_Sampling_time * (spectrum[2 * i] * spectrum[2 * i] + spectrum[2 * i + 1] * spectrum[2 * i + 1]));
             }
 
             return result;
@@ -101,16 +101,16 @@ namespace myDirectSoundCapture1
 
         }
 
-        unsafe public double[] my_CDFT(double[] dummy)
+        unsafe public double[] my_CDFT(double[] samples)
         {
-            double[] dummy2 = new double[number_of_sampling * 2];
+            double[] result = new double[number_of_sampling * 2];
 
             for (int i = 0; i < number_of_sampling; ++i)
             {
-                dummy2[2 * i] = dummy[i];
+                result[2 * i] = samples[i];
             }
 
-            fixed (double* pp = &dummy2[0])
+            fixed (double* pp = &result[0])
             {
                 fixed (int* qq = &work_area_bit_reversal2[0])
                 {
@@ -121,14 +121,14 @@ namespace myDirectSoundCapture1
                     }
                 }
             }
-            return dummy2;
+            return result;
         }
 
-        unsafe public double[] my_ICDFT(double[] dummy)
+        unsafe public double[] my_ICDFT(double[] spectrum)
         {//引数は偶数番目が実数部で奇数番目が虚数部
-            double[] return2;
+            double[] result;
 
-            fixed (double* pp = &dummy[0])
+            fixed (double* pp = &spectrum[0])
             {
                 fixed (int* qq = &work_area_bit_reversal2[0])
                 {
@@ -140,13 +140,13 @@ namespace myDirectSoundCapture1
                 }
             }
 
-            return2 = new double[number_of_sampling];
+            result = new double[number_of_sampling];
             for (int i = 0; i < number_of_sampling; ++i)
             {
-                return2[i] = dummy[2 * i] / number_of_sampling;
+                result[i] = spectrum[2 * i] / number_of_sampling;
             }
 
-            return return2;
+            return result;
         }
 
         unsafe public double[] do_window(int select, short[] source)
