@@ -47,11 +47,11 @@ namespace myDirectSoundCapture1
             System.Array.Copy(IFFTed_truncated, my_inverse_FFTed_truncated, my_inverse_FFTed_truncated.Length);
 
 
-            fixed (double* a = &my_inverse_FFTed_truncated[0])
+            fixed (double* p_source = &my_inverse_FFTed_truncated[0])
             {
-                fixed (short* aa = &ready_to_play_sound[0])
+                fixed (short* p_destination = &ready_to_play_sound[0])
                 {
-                    myFFT.myFFT_Class.inv_WindowFunc(selected_windowFunc, ready_to_play_sound.Length, a, aa);
+                    myFFT.myFFT_Class.inv_WindowFunc(selected_windowFunc, ready_to_play_sound.Length, p_source, p_destination);
                 }
             }
 
@@ -66,11 +66,11 @@ namespace myDirectSoundCapture1
      
             IFFTed = my_ICDFT(spectrum);
            
-            fixed (double* ppp = &IFFTed[0])
+            fixed (double* p_source = &IFFTed[0])
             {
-                fixed (short* qqq = &result[0])
+                fixed (short* p_destination = &result[0])
                 {
-                    myFFT.myFFT_Class.inv_WindowFunc(selected_WindowFunc, result.Length, ppp, qqq);
+                    myFFT.myFFT_Class.inv_WindowFunc(selected_WindowFunc, result.Length, p_source, p_destination);
                 }
             }
           
@@ -110,14 +110,14 @@ namespace myDirectSoundCapture1
                 result[2 * i] = samples[i];
             }
 
-            fixed (double* pp = &result[0])
+            fixed (double* p_data = &result[0])
             {
-                fixed (int* qq = &work_area_bit_reversal2[0])
+                fixed (int* p_work_area = &work_area_bit_reversal2[0])
                 {
-                    qq[0] = 0;
-                    fixed (double* a = &sin_cos_table[0])
+                    p_work_area[0] = 0;
+                    fixed (double* p_table = &sin_cos_table[0])
                     {
-                        myFFT.myFFT_Class.cdft(number_of_sampling * 2, -1, pp, qq, a);
+                        myFFT.myFFT_Class.cdft(number_of_sampling * 2, -1, p_data, p_work_area, p_table);
                     }
                 }
             }
@@ -128,14 +128,14 @@ namespace myDirectSoundCapture1
         {//引数は偶数番目が実数部で奇数番目が虚数部
             double[] result;
 
-            fixed (double* pp = &spectrum[0])
+            fixed (double* p_data = &spectrum[0])
             {
-                fixed (int* qq = &work_area_bit_reversal2[0])
+                fixed (int* p_work_area = &work_area_bit_reversal2[0])
                 {
-                    qq[0] = 0;//初期化はこれだけで十分
-                    fixed (double* a = &sin_cos_table[0])
+                    p_work_area[0] = 0;//初期化はこれだけで十分
+                    fixed (double* p_table = &sin_cos_table[0])
                     {
-                        myFFT.myFFT_Class.cdft(number_of_sampling * 2, 1, pp, qq, a);//1で逆変換
+                        myFFT.myFFT_Class.cdft(number_of_sampling * 2, 1, p_data, p_work_area, p_table);//1で逆変換
                     }
                 }
             }
@@ -152,11 +152,11 @@ namespace myDirectSoundCapture1
         unsafe public double[] do_window(int select, short[] source)
         {
             double[] result = new double[number_of_sampling];
-            fixed (short* p_source_2 = &source[0])
+            fixed (short* p_source = &source[0])
             {
-                fixed (double* p_destination_1 = &result[0])
+                fixed (double* p_destination = &result[0])
                 {
-                    myFFT.myFFT_Class.WindowFunc(select, number_of_sampling, p_source_2, p_destination_1);
+                    myFFT.myFFT_Class.WindowFunc(select, number_of_sampling, p_source, p_destination);
                 }
             }
             return result;
