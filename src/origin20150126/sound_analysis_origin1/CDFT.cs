@@ -89,15 +89,15 @@ namespace myDirectSoundCapture1
             return result;
         }
 
-        public CFFT(int samples_per_sec, int samping_number)
+        public CFFT(int samples_per_sec, int sampling_number)
         {
 
-            number_of_sampling = samping_number;
+            number_of_sampling = sampling_number;
             samples_per_second = samples_per_sec;
 
             work_area_bit_reversal2 = new int[2 + (int)Math.Sqrt(number_of_sampling)];
             sin_cos_table = new double[number_of_sampling / 2];
-            inv_Sampling_time = (double)samples_per_second / samping_number;
+            inv_Sampling_time = (double)samples_per_second / sampling_number;
 
         }
 
